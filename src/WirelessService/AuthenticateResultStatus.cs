@@ -1,0 +1,9 @@
+namespace DorroTec.WirelessService
+{
+	public enum AuthenticateResultStatus
+	{
+		NONE,
+		USER_EXISTS,
+		WRONG_PASSWORD,
+	}
+}

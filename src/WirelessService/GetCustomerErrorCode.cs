@@ -1,0 +1,7 @@
+namespace DorroTec.WirelessService
+{
+	public enum GetCustomerErrorCode
+	{
+		NONE,
+	}
+}

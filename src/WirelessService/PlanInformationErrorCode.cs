@@ -1,0 +1,8 @@
+namespace DorroTec.WirelessService
+{
+	public enum PlanInformationErrorCode
+	{
+		NONE,
+		NOT_FOUND,
+	}
+}

@@ -1,0 +1,8 @@
+namespace DorroTec.WirelessService
+{
+	public enum TicketSaveResultErrorCode
+	{
+		NONE,
+		NOT_FOUND,
+	}
+}

@@ -1,0 +1,8 @@
+namespace DorroTec.WirelessService
+{
+	public enum TicketStatus
+	{
+		NONE,
+		NEW,
+	}
+}

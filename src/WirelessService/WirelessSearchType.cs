@@ -1,0 +1,9 @@
+namespace DorroTec.WirelessService
+{
+	public enum WirelessSearchType
+	{
+		NONE,
+		PHONENUMBER,
+		ACCOUNTID,
+	}
+}
