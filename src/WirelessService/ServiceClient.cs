@@ -15,7 +15,7 @@ namespace DorroTec.WirelessService
 	[System.ComponentModel.DesignerCategoryAttribute("")]
 	public class ServiceClient : WebClient
 	{
-		static readonly string serviceUrl = "https://www.service.example/cis/Service.svc";
+		static readonly string serviceUrl = Environment.GetEnvironmentVariable("CIS_SERVICE_URL") ?? "https://www.service.example/cis/Service.svc";
 
 		//Namespaces for upload xml
 		public static readonly XNamespace ns_s = "http://schemas.xmlsoap.org/soap/envelope/";
@@ -187,9 +187,9 @@ namespace DorroTec.WirelessService
 			settings.OmitXmlDeclaration = true;
 			settings.Indent = false;
 			settings.Encoding = Encoding.UTF8;
-			// The writer is not disposed or flushed explicitly; Save flushes it before the builder
-			// is read.
-			doc.Save(XmlWriter.Create(sb, settings));
+			// Disposing the writer flushes it before the builder is read.
+			using (XmlWriter writer = XmlWriter.Create(sb, settings))
+				doc.Save(writer);
 			var x = sb.ToString();
 			return x;
 		}
