@@ -114,8 +114,8 @@ namespace DorroTec
 				{
 					new HomeMenuDisplayItem(Resource.String.usagetitle, Resource.Drawable.usage, () => SelectTab("tabusage")),
 					new HomeMenuDisplayItem(Resource.String.servicestitle, Resource.Drawable.services, () => SelectTab("tabservices")),
-					new HomeMenuDisplayItem(Resource.String.livechat, Resource.Drawable.chat, () => StartContactActivity(false)),
-					new HomeMenuDisplayItem(Resource.String.schedulelivechat, Resource.Drawable.calendar, () => StartContactActivity(true))
+					new HomeMenuDisplayItem(Resource.String.livechat, Resource.Drawable.chat, () => StartContactActivity(true)),
+					new HomeMenuDisplayItem(Resource.String.schedulelivechat, Resource.Drawable.calendar, () => StartContactActivity(false))
 				};
 			DisplayItemAdapter adapter = new DisplayItemAdapter(view.Context, Resource.Layout.listitem, items);
 			menu.Adapter = adapter;
