@@ -36,7 +36,7 @@ namespace Android.Widget
 		internal override string State()
 		{
 			string text = TransformationMethod is PasswordTransformationMethod ? new string('\u2022', Text.Length) : Text;
-			return " \"" + text + "\"" + (shadow == null ? "" : " shadow=" + shadow);
+			return " \"" + text.Replace("\n", "\\n") + "\"" + (shadow == null ? "" : " shadow=" + shadow);
 		}
 	}
 
