@@ -92,6 +92,8 @@ namespace CisService
 		void Handle(HttpListenerContext context)
 		{
 			HttpListenerResponse response = context.Response;
+			// one connection a call, so a stopped server leaves none open behind it
+			response.KeepAlive = false;
 			if(context.Request.Url.AbsolutePath != "/cis/Service.svc")
 			{
 				Log("404 " + context.Request.Url.AbsolutePath);
