@@ -16,6 +16,8 @@ using Android.Support.V4.View;
 using Android.Views;
 using Android.Widget;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DorroTec.Tests")]
+
 namespace Android.Runtime
 {
 	public class Device
