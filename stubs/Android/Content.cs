@@ -15,7 +15,6 @@ namespace Android.Content
 	public enum ActivityFlags
 	{
 		NoHistory = 0x40000000,
-		NewTask = 0x10000000,
 		ClearTask = 0x8000
 	}
 

@@ -280,7 +280,6 @@ namespace Android.Text
 	[Flags]
 	public enum InputTypes
 	{
-		ClassText = 1,
 		ClassNumber = 2
 	}
 }

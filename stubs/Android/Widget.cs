@@ -139,16 +139,10 @@ namespace Android.Widget
 		{
 			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
 			{
-				Parent = parent;
-				View = view;
 				Position = position;
-				Id = id;
 			}
 
-			public AdapterView Parent { get; private set; }
-			public View View { get; private set; }
 			public int Position { get; private set; }
-			public long Id { get; private set; }
 		}
 	}
 
@@ -279,11 +273,6 @@ namespace Android.Widget
 		public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects) : base(context, textViewResourceId)
 		{
 			Replace((IEnumerable)objects);
-		}
-
-		public T GetItem(int position)
-		{
-			return (T)Item(position);
 		}
 	}
 
