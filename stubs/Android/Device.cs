@@ -207,13 +207,18 @@ namespace Android.Runtime
 		public bool Item(string id, int n)
 		{
 			ListView list = Find<ListView>(id);
-			return Act(list, v => { }) && list.PerformItemClick(n);
+			bool clicked = list != null && list.PerformItemClick(n);
+			RunQueue();
+			return clicked;
 		}
 
 		public bool Pick(string id, int n)
 		{
 			Spinner spinner = Find<Spinner>(id);
-			return Act(spinner, v => { }) && n >= 0 && n < spinner.Adapter.Count && Act(spinner, v => v.SelectedItemPosition = n);
+			bool picked = spinner != null && n >= 0 && n < spinner.Adapter.Count;
+			if (picked)
+				spinner.SelectedItemPosition = n;
+			return picked;
 		}
 
 		public bool Tab(string tag)
