@@ -47,6 +47,7 @@ namespace DorroTec
 			if ( CurrentUser == null )
 			{
 				this.StartActivity( new Intent( this, typeof( LoginActivity ) ) );
+				this.Finish();
 				return;
 			}
 
@@ -74,9 +75,9 @@ namespace DorroTec
 			tabspec = this.tabhost.NewTabSpec( TAB_SERVICES ).SetIndicator( TabTextView( Resource.String.Services, Resource.Drawable.Services ) );
 			this.AddTab( tabspec, typeof( ServicesFragment ), null );
 		
-			if ( savedInstanceState != null )
+			if ( savedInstanceState != null || intentextras != null )
 			{
-				var tabtag = savedInstanceState.GetString( "tab" );
+				var tabtag = savedInstanceState != null ? savedInstanceState.GetString( "tab" ) : null;
 				if ( tabtag != null )
 				{
 					this.tabhost.SetCurrentTabByTag( tabtag );
@@ -249,7 +250,7 @@ namespace DorroTec
 		{
 			UserList.RemoveLoggedInUser( this.currentUserKey );
 			var l = new Intent( this, typeof( LoginActivity ) );
-			l.AddFlags( ActivityFlags.ClearTask );
+			l.AddFlags( ActivityFlags.NewTask | ActivityFlags.ClearTask );
 			l.AddFlags( ActivityFlags.NoHistory );
 			// if CurrentUser is ever set to null, that means
 			// the user has logged out from another place (settings)
@@ -276,6 +277,7 @@ namespace DorroTec
 				l.PutExtra( "loginerror", true );
 				l.PutExtra( "loginerrormessage", Resource.String.LoginErrorMessageSessionOpenElsewhere );
 				this.StartActivity( l );
+				this.Finish();
 			}
 		}
 

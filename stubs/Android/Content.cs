@@ -15,7 +15,8 @@ namespace Android.Content
 	public enum ActivityFlags
 	{
 		NoHistory = 0x40000000,
-		ClearTask = 0x8000
+		ClearTask = 0x8000,
+		NewTask = 0x10000000
 	}
 
 	public enum FileCreationMode

@@ -121,7 +121,8 @@ namespace Android.Runtime
 				return;
 			ActivityAttribute attribute = intent.Component.GetCustomAttribute<ActivityAttribute>() ?? new ActivityAttribute();
 			Toast = null;
-			if ((intent.Flags & ActivityFlags.ClearTask) != 0)
+			// As on Android, ClearTask clears the task only together with NewTask.
+			if ((intent.Flags & (ActivityFlags.ClearTask | ActivityFlags.NewTask)) == (ActivityFlags.ClearTask | ActivityFlags.NewTask))
 				stack.Clear();
 			Activity top = Top;
 			if (top != null && top.GetType() == intent.Component && attribute.LaunchMode == LaunchMode.SingleTop)
