@@ -29,8 +29,9 @@ namespace DorroTec
 
 		protected View view;										// View pointer
 		/// <summary>
-		/// Saved in the instance state so a rotation or re-creation does not start a second load
-		/// while one is already under way.
+		/// True from the start of a load until its data is shown or its error dismissed. A load
+		/// under way belongs to this instance, so a re-created one keeps the flag only while the
+		/// error dialog is still shown.
 		/// </summary>
 		protected bool loadstarted = false;							// true if load started
 
@@ -59,7 +60,7 @@ namespace DorroTec
 			// false.
 			if (b != null)
 			{
-				loadstarted = b.GetBoolean("loadstarted");
+				loadstarted = b.GetBoolean("loadstarted") && ChildFragmentManager.FindFragmentByTag("error") != null;
 			}
 		}
 
@@ -105,8 +106,11 @@ namespace DorroTec
 		{
 			ServiceCallStatus result = await Task.Run(() => action(CurrentUser));
 			// Loaded touches views, so it has to be marshalled back to the UI thread after the
-			// background call ends.
-			Activity.RunOnUiThread(() => Loaded(result));
+			// background call ends; a fragment no longer in an activity drops the result.
+			if (Activity != null)
+			{
+				Activity.RunOnUiThread(() => Loaded(result));
+			}
 		}
 
 		/// <summary>
@@ -117,6 +121,7 @@ namespace DorroTec
 		{
 			if (status == ServiceCallStatus.OK)
 			{
+				loadstarted = false;
 				view.FindViewById(Resource.Id.error).Visibility = ViewStates.Gone;
 				view.FindViewById(Resource.Id.data).Visibility = ViewStates.Visible;
 				RefreshData();

@@ -105,5 +105,15 @@ namespace DorroTec
 				StartActivity(new Intent(Activity, typeof(LoginActivity)));
 			}
 		}
+
+		/// <summary>
+		/// Called when the user backs out of the dialog: it goes on as OK does, so a failed tab
+		/// does not wait for a load that never comes
+		/// </summary>
+		/// <param name="dialog">The dialog interface</param>
+		public override void OnCancel(IDialogInterface dialog)
+		{
+			OnClick(dialog, 0);
+		}
 	}
 }

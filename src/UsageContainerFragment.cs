@@ -87,7 +87,8 @@ namespace DorroTec
 
 		public bool KeyBack()
 		{
-			return pageradapter.KeyBack();
+			// Until the usage is shown there is no pager to go back in.
+			return pageradapter != null && pageradapter.KeyBack();
 		}
 	}
 

@@ -110,6 +110,13 @@ namespace Android.App
 			if (Owner != null)
 				Owner.Dismiss();
 		}
+
+		public void Cancel()
+		{
+			if (Owner != null)
+				Owner.OnCancel(this);
+			Dismiss();
+		}
 	}
 
 	public class AlertDialog : Dialog
@@ -227,6 +234,8 @@ namespace Android.Support.V4.App
 		{
 			return new Dialog();
 		}
+
+		public virtual void OnCancel(IDialogInterface dialog) { }
 
 		public void Show(FragmentManager manager, string tag)
 		{

@@ -247,7 +247,7 @@ namespace Android.Runtime
 		{
 			RunQueue();
 			if (Dialog != null)
-				Dialog.Dismiss();
+				Dialog.Cancel();
 			else if (Top != null)
 				Top.OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back));
 			RunQueue();

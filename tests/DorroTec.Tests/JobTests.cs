@@ -240,6 +240,9 @@ namespace DorroTec.Tests
 			device.Tab(MainActivity.TAB_SERVICES);
 			screen = device.WaitScreen("emptyplan");
 			Assert.DoesNotContain("plandesc", screen);
+			device.Tab(MainActivity.TAB_HOME);
+			device.Tab(MainActivity.TAB_SERVICES);
+			device.WaitScreen("emptyplan");
 		}
 
 		[Fact]
@@ -253,10 +256,39 @@ namespace DorroTec.Tests
 			Assert.Contains("[dialog]", screen);
 			device.Ok();
 			Assert.Contains("TextView \"Home\" bg=whitetab *", device.Screen());
+			device.Tab(MainActivity.TAB_SERVICES);
+			device.WaitScreen("message");
+			device.Back();
+			Assert.Contains("TextView \"Home\" bg=whitetab *", device.Screen());
 
 			App.Service.Start(App.Port);
 			device.Tab(MainActivity.TAB_USAGE);
 			Assert.DoesNotContain("[dialog]", device.WaitScreen("phonelist"));
+			device.Tab(MainActivity.TAB_SERVICES);
+			device.WaitScreen("plandesc");
+
+			device = App.LogIn();
+			App.Service.Stop();
+			var silent = new TcpListener(IPAddress.Loopback, App.Port);
+			silent.Start();
+			try
+			{
+				device.Tab(MainActivity.TAB_USAGE);
+				var accepted = silent.AcceptTcpClientAsync();
+				Assert.True(accepted.Wait(10000));
+				using (accepted.Result)
+				{
+					device.Back();
+					Assert.Contains("TextView \"Home\" bg=whitetab *", device.Screen());
+				}
+				device.Tab(MainActivity.TAB_USAGE);
+				device.WaitScreen("message");
+				device.Ok();
+			}
+			finally
+			{
+				silent.Stop();
+			}
 		}
 
 		[Fact]
