@@ -82,7 +82,8 @@ namespace DorroTec
 						if (info.Status == ItemStatus.ACTIVE)
 						{
 							list = info.DescriptionList;
-							if (list.Length > langindex)
+							// A feature with no description has no list, and is skipped.
+							if (list != null && list.Length > langindex)
 							{
 								featuredescriptions.Add(list[langindex]);
 							}

@@ -297,9 +297,10 @@ namespace CisService
 			return new XElement(ns_cis + name, new XAttribute(ns_i + "nil", "true"));
 		}
 
+		// The attributes as elements; one the data leaves out is left out of the answer too.
 		static IEnumerable<XElement> Copy(XElement from, params string[] names)
 		{
-			return names.Select(n => C(n, (string)from.Attribute(n)));
+			return names.Where(n => from.Attribute(n) != null).Select(n => C(n, (string)from.Attribute(n)));
 		}
 
 		static XElement Strings(string name, IEnumerable<XElement> lines)

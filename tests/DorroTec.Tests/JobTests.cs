@@ -233,6 +233,8 @@ namespace DorroTec.Tests
 			Assert.DoesNotContain("emptyplan", screen);
 
 			device = App.LogIn("5551230003", "5678");
+			App.Service.Data.Descendants("Plan").Single(p => (string)p.Attribute("ProductId") == "101")
+				.Add(new XElement("Feature", new XAttribute("Status", "ACTIVE")));
 			device.Tab(MainActivity.TAB_SERVICES);
 			Assert.Contains("#features \"No services are active.\"", device.WaitScreen("plandesc"));
 
