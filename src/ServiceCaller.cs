@@ -184,7 +184,8 @@ namespace DorroTec
 			user.PhoneNumbers = phones;
 			user.WirelessUsages = wul;
 
-			return ServiceCallStatus.OK;
+			// With no line of the signed-in number, the usage and plan screens have none to show.
+			return user.WirelessUsage == null ? ServiceCallStatus.Invalid : ServiceCallStatus.OK;
 		}
 
 		/// <summary>

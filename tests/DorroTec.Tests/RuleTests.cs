@@ -94,6 +94,7 @@ namespace DorroTec.Tests
 			Assert.Null(user.Plan);
 
 			Assert.Equal(ServiceCallStatus.Invalid, ServiceCaller.GetWirelessUsage(new User("5550000000")));
+			Assert.Equal(ServiceCallStatus.Invalid, ServiceCaller.GetPlanInfo(new User("5550000000") { AccountId = 1001 }));
 		}
 
 		[Fact]
