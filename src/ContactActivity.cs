@@ -29,10 +29,11 @@ namespace DorroTec
 	
 	public class ContactFragment : Android.Support.V4.App.Fragment
 	{
-		private readonly ContactActivity contactivity;
-		public ContactFragment( ContactActivity a )
+		// Android re-creates the fragment through the default constructor, so the activity is
+		// read when needed.
+		private ContactActivity contactivity { get { return (ContactActivity)this.Activity; } }
+		public ContactFragment( )
 		{
-			this.contactivity = a;
 		}
 		
 		public override View OnCreateView( LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState )
@@ -125,10 +126,10 @@ namespace DorroTec
 				contactback.AddView( this.webview );
 				webview.LoadUrl( "http://www.sample-carrier.example/livechat.html" );
 			}
-			else
+			else if ( savedInstanceState == null )
 			{
 				var tx = SupportFragmentManager.BeginTransaction();
-				var contactFragment = new ContactFragment( this );
+				var contactFragment = new ContactFragment( );
 				tx.Add( Resource.Id.ContactUsFrame, contactFragment );
 				tx.Commit();				
 			}
@@ -145,20 +146,26 @@ namespace DorroTec
 		
 		public void ContactSent( bool success )
 		{
-			var cf = new ContactSentFragment( this, success );
+			var cf = new ContactSentFragment( success );
 			SupportFragmentManager.BeginTransaction().Replace( Resource.Id.ContactUsFrame, cf ).Commit();
 		}
 	}
 	
 	public class ContactSentFragment : Android.Support.V4.App.Fragment
 	{
-		private readonly ContactActivity contactivity;
-		private readonly bool success;
-		
-		public ContactSentFragment( ContactActivity activity, bool isSuccess )
+		// As for ContactFragment: a re-created fragment reads the activity and keeps the outcome
+		// in its arguments.
+		private ContactActivity contactivity { get { return (ContactActivity)this.Activity; } }
+		private bool success { get { return this.Arguments.GetBoolean( "success" ); } }
+
+		public ContactSentFragment( )
 		{
-			this.contactivity = activity;
-			this.success = isSuccess;
+		}
+		
+		public ContactSentFragment( bool isSuccess )
+		{
+			this.Arguments = new Bundle( );
+			this.Arguments.PutBoolean( "success", isSuccess );
 		}
 		
 		public override View OnCreateView( LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState )
