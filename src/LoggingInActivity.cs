@@ -39,6 +39,7 @@ namespace DorroTec
             if (this.loginusername == null)
             {
                 this.GenerateLoginError();
+                this.Finish();
                 return;
             }
 
@@ -107,7 +108,7 @@ namespace DorroTec
             ServiceCallStatus status = ServiceCaller.LoginUser(this.loginusername, password, out user);
             if (status == ServiceCallStatus.ServerError || status == ServiceCallStatus.NetworkError)
             {
-                new ErrorDialogFragment(status).Show(this.SupportFragmentManager, "error");
+                this.RunOnUiThread(() => new ErrorDialogFragment(status).Show(this.SupportFragmentManager, "error"));
             }
             else if (status == ServiceCallStatus.Invalid || user == null)
             {
