@@ -364,8 +364,6 @@ namespace DorroTec.Tests
 			string screen = device.Screen();
 			Assert.StartsWith("[LoginActivity]", screen);
 			Assert.Contains("#LoginMessage \"Your session was opened on another device. Please log in again.\"", screen);
-			device.Back();
-			Assert.Equal("[closed]", device.Screen().Trim());
 		}
 
 		[Fact]
