@@ -97,7 +97,7 @@ namespace DorroTec
 				main.ErrorDismissed();
 				// Leaving the failed tab for home keeps a failing fragment from immediately
 				// retrying.
-				main.SelectTab("tabhome");
+				main.SelectTab(MainActivity.TAB_HOME);
 			}
 			else if (Activity is LoggingInActivity)
 			{

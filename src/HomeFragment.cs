@@ -112,8 +112,8 @@ namespace DorroTec
 			// into.
 			HomeMenuDisplayItem[] items =
 				{
-					new HomeMenuDisplayItem(Resource.String.usagetitle, Resource.Drawable.usage, () => SelectTab("tabusage")),
-					new HomeMenuDisplayItem(Resource.String.servicestitle, Resource.Drawable.services, () => SelectTab("tabservices")),
+					new HomeMenuDisplayItem(Resource.String.usagetitle, Resource.Drawable.usage, () => SelectTab(MainActivity.TAB_USAGE)),
+					new HomeMenuDisplayItem(Resource.String.servicestitle, Resource.Drawable.services, () => SelectTab(MainActivity.TAB_SERVICES)),
 					new HomeMenuDisplayItem(Resource.String.livechat, Resource.Drawable.chat, () => StartContactActivity(true)),
 					new HomeMenuDisplayItem(Resource.String.schedulelivechat, Resource.Drawable.calendar, () => StartContactActivity(false))
 				};

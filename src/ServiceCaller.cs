@@ -245,14 +245,14 @@ namespace DorroTec
 		#endregion
 
 		/// <summary>
-		/// Maps "unlimited" to -32 and text without a leading integer to -64; otherwise the leading
+		/// Maps "unlimited" to Util.UNLIMITED and text without a leading integer to Util.UNKNOWN; otherwise the leading
 		/// number is used, so "500MB" gives 500.
 		/// </summary>
 		private static int ParseLimit(string limit)
 		{
 			if (limit == "unlimited")
 			{
-				return -32;
+				return Util.UNLIMITED;
 			}
 
 			int val;
@@ -260,7 +260,7 @@ namespace DorroTec
 			if (!match.Success || !int.TryParse(match.Value, out val))
 			{
 
-				return -64;
+				return Util.UNKNOWN;
 			}
 
 			return val;

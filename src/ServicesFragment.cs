@@ -106,14 +106,14 @@ namespace DorroTec
 		{
 			string valuedesc;
 
-			// -64 and -32 are the markers ParseLimit returns for an unreadable limit and
-			// "unlimited".
+			// Util.UNKNOWN and Util.UNLIMITED are the markers ParseLimit returns for an unreadable
+			// limit and "unlimited".
 			switch (value)
 			{
-				case -64:			// expand out the not_applicable case
+				case Util.UNKNOWN:			// expand out the not_applicable case
 					valuedesc = GetString(Resource.String.NA);
 					break;
-				case -32:
+				case Util.UNLIMITED:
 					valuedesc = GetString(Resource.String.unlimited);
 					break;
 				default:

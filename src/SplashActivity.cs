@@ -42,7 +42,7 @@ namespace DorroTec
 			if(thread != null && thread.IsAlive)
 				Thread.Sleep(3000);
 
-			ISharedPreferences pref = GetSharedPreferences("CTLWPrefs", FileCreationMode.Private);
+			ISharedPreferences pref = GetSharedPreferences(Util.PREFS_NAME, FileCreationMode.Private);
 
 			// A saved password skips the login page and goes to LoggingInActivity with the
 			// autologin flag.
