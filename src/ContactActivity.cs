@@ -116,7 +116,7 @@ namespace DorroTec
 			if ( islivechat )
 			{
 				this.webview = new WebView( this );
-				this.webview.LayoutParameters = new ViewGroup.LayoutParams( -1, -1 );
+				this.webview.LayoutParameters = new ViewGroup.LayoutParams( ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent );
 				this.webview.SetWebViewClient( new ContactWebClient( ) );
 				this.webview.Settings.JavaScriptEnabled = true;
 				

@@ -26,7 +26,7 @@ namespace DorroTec
 
             if (Intent.GetBooleanExtra("autologin", false))
             {
-                ISharedPreferences prefs = GetSharedPreferences(Util.PREFS_NAME, 0);
+                ISharedPreferences prefs = GetSharedPreferences(Util.PREFS_NAME, FileCreationMode.Private);
 
                 this.loginusername = GetAutoLoginPhoneNumber(prefs);
                 Intent.PutExtra("password", Util.FromBase64(prefs.GetString("StoredPassword", "")));

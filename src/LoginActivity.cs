@@ -52,7 +52,7 @@ namespace DorroTec
             password.InputType = InputTypes.ClassNumber;
             password.TransformationMethod = PasswordTransformationMethod.Instance;
 
-            ISharedPreferences prefs = this.GetSharedPreferences(Util.PREFS_NAME, 0);
+            ISharedPreferences prefs = this.GetSharedPreferences(Util.PREFS_NAME, FileCreationMode.Private);
 
             bool savepassword = prefs.GetBoolean("SavePassword", false);
             ToggleButton savepasswordtoggle = FindViewById<ToggleButton>(Resource.Id.LoginSavePasswordToggle);
@@ -107,7 +107,7 @@ namespace DorroTec
                 }
             }
 
-            ISharedPreferences prefs = this.GetSharedPreferences(Util.PREFS_NAME, 0);
+            ISharedPreferences prefs = this.GetSharedPreferences(Util.PREFS_NAME, FileCreationMode.Private);
             ISharedPreferencesEditor editor = prefs.Edit();
 
             bool savepassword = this.FindViewById<ToggleButton>(Resource.Id.LoginSavePasswordToggle).Checked;

@@ -150,7 +150,7 @@ namespace DorroTec
 			tv.SetBackgroundResource( Resource.Drawable.whitetab );
 
 			Drawable draw;
-			if ( (int)Android.OS.Build.VERSION.SdkInt >= 21)
+			if ( Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop )
 				draw = GetDrawable( bgresid );
 			else
 				draw = Resources.GetDrawable( bgresid );

@@ -104,7 +104,7 @@ namespace DorroTec
                 pb.Visibility = ViewStates.Visible;
 
                 int drawable = (percent == 100 || extra > 0) ? Resource.Drawable.progressbarred : Resource.Drawable.progressbargreen;
-                if ((int)Build.VERSION.SdkInt >= 21)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     pb.ProgressDrawable = view.Context.GetDrawable(drawable);
                 }
