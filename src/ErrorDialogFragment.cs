@@ -68,7 +68,7 @@ namespace DorroTec
 			}
 
 			// Set the dialog parameters
-			builder.SetView(dialog).SetPositiveButton(Resource.String.errorconclusion, (IDialogInterfaceOnClickListener)this);
+			builder.SetView(dialog).SetPositiveButton(Resource.String.errorconclusion, this);
 
 			return builder.Create();
 		}

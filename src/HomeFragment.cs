@@ -38,7 +38,7 @@ namespace DorroTec
 		/// </summary>
 		private class DisplayItemAdapter : BorderedArrayAdapter<HomeMenuDisplayItem>
 		{
-			private readonly System.Collections.Generic.IList<HomeMenuDisplayItem> displayitems;
+			private readonly IList<HomeMenuDisplayItem> displayitems;
 			private LayoutInflater layout;
 
 			public DisplayItemAdapter(Context context, int textViewResourceId, IList<HomeMenuDisplayItem> objects)

@@ -130,9 +130,8 @@ namespace DorroTec
             editor.Commit();
 
             //Must stash this and call on the main thread because otherwise Line1Number returns null here.
-            String number = this.number;
             Intent intent = new Intent(this, typeof(LoggingInActivity));
-            intent.PutExtra("username", overridenumber ?? number);
+            intent.PutExtra("username", overridenumber ?? this.number);
             intent.PutExtra("password", password);
             this.StartActivity(intent);
         }

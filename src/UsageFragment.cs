@@ -60,7 +60,6 @@ namespace DorroTec
 		/// </summary>
 		public void RefreshData()
 		{
-			View v = view;
 			User user = CurrentUser;
 			// With no explicit selection the signed-in number's line is used, and it is then kept.
 			if (CurrentUsage == null)
@@ -79,11 +78,11 @@ namespace DorroTec
 
 			string name = user.Name;
 
-			TextView tvuser = v.FindViewById<TextView>(Resource.Id.username);
+			TextView tvuser = view.FindViewById<TextView>(Resource.Id.username);
 			tvuser.Visibility = string.IsNullOrWhiteSpace(name) ? ViewStates.Gone : ViewStates.Visible;
 			tvuser.Text = name;
 
-			v.FindViewById<TextView>(Resource.Id.phonenumber).Text = Util.DisplayedTelephoneNumber(useusage.PhoneNumber);
+			view.FindViewById<TextView>(Resource.Id.phonenumber).Text = Util.DisplayedTelephoneNumber(useusage.PhoneNumber);
 
 			DateTime start = user.BillCycleStart;
 			// The cycle is one calendar month, so its length in days depends on the month; a cycle
@@ -94,26 +93,26 @@ namespace DorroTec
 			TimeSpan delta = user.ProcessTime - start;
 
 			// Update the cycle timer
-			ProgressBar progbar = v.FindViewById<ProgressBar>(Resource.Id.timer);
+			ProgressBar progbar = view.FindViewById<ProgressBar>(Resource.Id.timer);
 			progbar.Max = deltalength.Days;
 			progbar.Progress = delta.Days;
 			progbar.SecondaryProgress = 0;
 
 			// Show the progress as numbers
-			v.FindViewById<TextView>(Resource.Id.timermsg).Text = string.Format(GetString(Resource.String.billcycledates),
+			view.FindViewById<TextView>(Resource.Id.timermsg).Text = string.Format(GetString(Resource.String.billcycledates),
 				delta.Days, deltalength.Days);
 
 			// Show the end date
-			v.FindViewById<TextView>(Resource.Id.endtimermsg).Text = string.Format(GetString(Resource.String.billcycleenddate),
+			view.FindViewById<TextView>(Resource.Id.endtimermsg).Text = string.Format(GetString(Resource.String.billcycleenddate),
 				end.ToShortDateString());
 
 			// Update the voice progress and limit bar
 			int xpminutes = useusage.VoiceExtraPeakMinutes;
-			Util.UpdateProgressBar(v, Resource.Id.voiceprogress, Resource.Id.voicelimit, Resource.String.minutes,
+			Util.UpdateProgressBar(view, Resource.Id.voiceprogress, Resource.Id.voicelimit, Resource.String.minutes,
 				useusage.VoicePeakMinutes, useusage.VoiceLimit, xpminutes);
 
 			// Update the extra peak minutes display
-			TextView extrapeak = v.FindViewById<TextView>(Resource.Id.voiceextrapeakminutes);
+			TextView extrapeak = view.FindViewById<TextView>(Resource.Id.voiceextrapeakminutes);
 			if (xpminutes > 0)
 			{
 				extrapeak.Text = string.Format(GetString(Resource.String.voiceextrapeakminutes), xpminutes);
@@ -125,11 +124,11 @@ namespace DorroTec
 			}
 
 			// Update the dats progress and limit bar - a bit complicated due to extra data MB
-			Util.UpdateProgressBar(v, Resource.Id.dataprogress, Resource.Id.datalimit, Resource.String.megabytes,
+			Util.UpdateProgressBar(view, Resource.Id.dataprogress, Resource.Id.datalimit, Resource.String.megabytes,
 				useusage.Data + useusage.DataExtra, useusage.DataLimit, useusage.DataExtra);
 
 			// Update the SMS progress bar
-			Util.UpdateProgressBar(v, Resource.Id.smsprogress, Resource.Id.smslimit, Resource.String.count,
+			Util.UpdateProgressBar(view, Resource.Id.smsprogress, Resource.Id.smslimit, Resource.String.count,
 				useusage.SMS, useusage.SMSLimit, useusage.SMSExtra);
 		}
 	}

@@ -190,8 +190,7 @@ namespace DorroTec.WirelessService
 			// Disposing the writer flushes it before the builder is read.
 			using (XmlWriter writer = XmlWriter.Create(sb, settings))
 				doc.Save(writer);
-			var x = sb.ToString();
-			return x;
+			return sb.ToString();
 		}
 	}
 }
