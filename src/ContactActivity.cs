@@ -64,15 +64,15 @@ namespace DorroTec
 			}
 			if ( senderButton != null )
 				senderButton.Enabled = false;
-			var ttype = View.FindViewById<Spinner>( Resource.Id.TicketTypes );
-			var tiktype = ttype.SelectedItem as TicketType;
+			var tickettype = View.FindViewById<Spinner>( Resource.Id.TicketTypes );
+			var selectedtype = tickettype.SelectedItem as TicketType;
 
 			bool success = false;
 			try
 			{
-				if ( tiktype != null )
+				if ( selectedtype != null )
 				{
-					success = this.TicketSend( tiktype.id, descriptionText.Text );
+					success = this.TicketSend( selectedtype.id, descriptionText.Text );
 				}
 			}
 			catch ( System.Exception )
@@ -110,7 +110,7 @@ namespace DorroTec
 			backbutton.Click += (sender, e) => {
 				this.Finish();
 			};
-			var contactback = FindViewById<FrameLayout>( Resource.Id.ContactUsFrame );
+			var contactframe = FindViewById<FrameLayout>( Resource.Id.ContactUsFrame );
 			var islivechat = this.Intent.GetBooleanExtra( "LiveChat", false );
 				
 			if ( islivechat )
@@ -123,7 +123,7 @@ namespace DorroTec
 				var t = FindViewById<TextView>( Resource.Id.ContactTitle );
 				t.Text = "Live Chat";
 				
-				contactback.AddView( this.webview );
+				contactframe.AddView( this.webview );
 				webview.LoadUrl( "http://www.sample-carrier.example/livechat.html" );
 			}
 			else if ( savedInstanceState == null )
@@ -170,19 +170,19 @@ namespace DorroTec
 		
 		public override View OnCreateView( LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState )
 		{
-			var e = inflater.Inflate( Resource.Layout.ContactSent, container, false );
+			var v = inflater.Inflate( Resource.Layout.ContactSent, container, false );
 
 			var showid = success ? Resource.Id.TicketSuccess : Resource.Id.TicketFail;
 
-			e.FindViewById( showid ).Visibility = ViewStates.Visible;
+			v.FindViewById( showid ).Visibility = ViewStates.Visible;
 
-			var backbutton = e.FindViewById<Button>( Resource.Id.ContactSentBackButton );
+			var backbutton = v.FindViewById<Button>( Resource.Id.ContactSentBackButton );
 
 			backbutton.Click += ( s, o ) => {
 				this.contactivity.Finish();
 			};
 
-			return e;
+			return v;
 		}
 	}
 }

@@ -56,10 +56,10 @@ namespace DorroTec
 
 			// Build the dialog itself
 			AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
-			View dialog = Activity.LayoutInflater.Inflate(Resource.Layout.errordialog, null);
+			View dialogview = Activity.LayoutInflater.Inflate(Resource.Layout.errordialog, null);
 
 			// Associate the right error message
-			TextView txtmessage = dialog.FindViewById<TextView>(Resource.Id.message);
+			TextView txtmessage = dialogview.FindViewById<TextView>(Resource.Id.message);
 			// Only network errors change the text; every other status keeps the message from the
 			// layout.
 			if (status == ServiceCallStatus.NetworkError)
@@ -68,7 +68,7 @@ namespace DorroTec
 			}
 
 			// Set the dialog parameters
-			builder.SetView(dialog).SetPositiveButton(Resource.String.errorconclusion, this);
+			builder.SetView(dialogview).SetPositiveButton(Resource.String.errorconclusion, this);
 
 			return builder.Create();
 		}

@@ -39,7 +39,7 @@ namespace DorroTec
 		private class DisplayItemAdapter : BorderedArrayAdapter<HomeMenuDisplayItem>
 		{
 			private readonly IList<HomeMenuDisplayItem> displayitems;
-			private LayoutInflater layout;
+			private LayoutInflater inflater;
 
 			public DisplayItemAdapter(Context context, int textViewResourceId, IList<HomeMenuDisplayItem> objects)
 				: base(context, textViewResourceId, objects)
@@ -47,7 +47,7 @@ namespace DorroTec
 				// A separate reference is kept so CallClickFunction can look items up by list
 				// position.
 				displayitems = objects;
-				layout = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
+				inflater = (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
 			}
 
 			public override View GetView(int position, View convertView, ViewGroup parent)
@@ -56,7 +56,7 @@ namespace DorroTec
 				// refilled below.
 				if (convertView == null)
 				{
-					convertView = layout.Inflate(Resource.Layout.homemenu, null);
+					convertView = inflater.Inflate(Resource.Layout.homemenu, null);
 				}
 				HomeMenuDisplayItem item = displayitems[position];
 				if (item != null)

@@ -100,13 +100,13 @@ namespace DorroTec
 
 			var info = new TabInfo( type, args );
 			
-			var fragme = this.SupportFragmentManager.FindFragmentByTag( tag );
-			info.fragment = fragme;
+			var fragment = this.SupportFragmentManager.FindFragmentByTag( tag );
+			info.fragment = fragment;
 			
-			if ( fragme != null && !fragme.IsDetached )
+			if ( fragment != null && !fragment.IsDetached )
 			{
 				Android.Support.V4.App.FragmentTransaction ft = this.SupportFragmentManager.BeginTransaction();
-				ft.Detach( fragme );
+				ft.Detach( fragment );
 				ft.Commit();
 				this.SupportFragmentManager.ExecutePendingTransactions();
 			}
@@ -249,17 +249,17 @@ namespace DorroTec
 		protected void Logout_Click( object sender, EventArgs e )
 		{
 			UserList.RemoveLoggedInUser( this.currentUserKey );
-			var l = new Intent( this, typeof( LoginActivity ) );
-			l.AddFlags( ActivityFlags.NewTask | ActivityFlags.ClearTask );
-			l.AddFlags( ActivityFlags.NoHistory );
+			var login = new Intent( this, typeof( LoginActivity ) );
+			login.AddFlags( ActivityFlags.NewTask | ActivityFlags.ClearTask );
+			login.AddFlags( ActivityFlags.NoHistory );
 			// if CurrentUser is ever set to null, that means
 			// the user has logged out from another place (settings)
 			if ( this.CurrentUser == null )
 			{
-				l.PutExtra( "loginerror", true );
-				l.PutExtra( "loginerrormessage", Resource.String.LoginErrorMessageLoggedOut );
+				login.PutExtra( "loginerror", true );
+				login.PutExtra( "loginerrormessage", Resource.String.LoginErrorMessageLoggedOut );
 			}
-			this.StartActivity( l );
+			this.StartActivity( login );
 		}
 
 		protected override void OnResume()
@@ -273,10 +273,10 @@ namespace DorroTec
 			// If the user gets there inadvertantly, app error happens.
 			if ( this.CurrentUser == null )
 			{
-				Intent l = new Intent( this, typeof( LoginActivity ) );
-				l.PutExtra( "loginerror", true );
-				l.PutExtra( "loginerrormessage", Resource.String.LoginErrorMessageSessionOpenElsewhere );
-				this.StartActivity( l );
+				Intent login = new Intent( this, typeof( LoginActivity ) );
+				login.PutExtra( "loginerror", true );
+				login.PutExtra( "loginerrormessage", Resource.String.LoginErrorMessageSessionOpenElsewhere );
+				this.StartActivity( login );
 				this.Finish();
 			}
 		}

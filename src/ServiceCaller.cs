@@ -114,9 +114,9 @@ namespace DorroTec
 				// gives 0.
 				if (user.AccountId == 0)
 				{
-					long phn;
-					long.TryParse(user.Username, out phn);
-					result = service.WirelessUsage(phn, WirelessSearchType.PHONENUMBER);
+					long phonenumber;
+					long.TryParse(user.Username, out phonenumber);
+					result = service.WirelessUsage(phonenumber, WirelessSearchType.PHONENUMBER);
 				}
 				else
 				{
