@@ -23,7 +23,7 @@ namespace DorroTec
 	}
 
 	/// <summary>
-	/// Frament testing piece
+	/// Fragment testing piece
 	/// </summary>
 	public class FragmentB : Fragment
 	{

@@ -270,7 +270,7 @@ namespace DorroTec
 			// It is possible to get to this activity while we're logged out
 			// If for some reason, the current user from GetLoggedInUser returns null
 			// it needs to exit out the activity and kick them back to the login page.
-			// If the user gets there inadvertantly, app error happens.
+			// If the user gets there inadvertently, app error happens.
 			if ( this.CurrentUser == null )
 			{
 				Intent login = new Intent( this, typeof( LoginActivity ) );

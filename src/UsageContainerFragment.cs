@@ -16,7 +16,7 @@ namespace DorroTec
 		public WirelessUsage WirelessUsage { get; private set; }
 
 		/// <summary>
-		/// Constructor sets the fomates number and usage
+		/// Constructor sets the formatted number and usage
 		/// </summary>
 		/// <param name="usage"></param>
 		public PhoneNumberDisplayItem(WirelessUsage usage)

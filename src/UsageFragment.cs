@@ -8,7 +8,7 @@ using Android.Support.V4.App;
 namespace DorroTec
 {
 	/// <summary>
-	/// Shows current usag of wireless services for the user
+	/// Shows current usage of wireless services for the user
 	/// </summary>
 	public class UsageFragment : Fragment
 	{
@@ -123,7 +123,7 @@ namespace DorroTec
 				extrapeak.Visibility = ViewStates.Gone;
 			}
 
-			// Update the dats progress and limit bar - a bit complicated due to extra data MB
+			// Update the data progress and limit bar - a bit complicated due to extra data MB
 			Util.UpdateProgressBar(view, Resource.Id.dataprogress, Resource.Id.datalimit, Resource.String.megabytes,
 				useusage.Data + useusage.DataExtra, useusage.DataLimit, useusage.DataExtra);
 
