@@ -31,7 +31,7 @@ namespace DorroTec.WirelessService
 			{
 				// Descendants, not Elements, so nested InternetInfo elements at any depth are
 				// collected.
-				var inetinfoList = inetInfo.Descendants(ServiceClient.ns_cis + "InternetInfo").Select(inetinfo => new InternetInfo((XElement)inetinfo));
+				var inetinfoList = inetInfo.Descendants(ServiceClient.ns_cis + "InternetInfo").Select(inetinfo => new InternetInfo(inetinfo));
 				this.inetInfo = ServiceCaller.ToArray(inetinfoList);
 			}
 		}

@@ -31,21 +31,21 @@ namespace DorroTec.WirelessService
 				}
 			}
 
-			var accountElement = o.Element( ServiceClient.ns_cis + "VoiceExtraPeakMinutes" );
-			if ( accountElement != null )
-				Int32.TryParse( accountElement.Value, out this.voiceExtraPeakMinutes );
-			accountElement = o.Element(  ServiceClient.ns_cis + "ExtraDataMB" );
-			if ( accountElement != null )
-				Int32.TryParse( accountElement.Value, out this.extraDataMB );
-			accountElement = o.Element(  ServiceClient.ns_cis + "ExtraSMSNumber" );
-			if ( accountElement != null )
-				Int32.TryParse( accountElement.Value, out this.extraSMSNumber );
+			var extraElement = o.Element( ServiceClient.ns_cis + "VoiceExtraPeakMinutes" );
+			if ( extraElement != null )
+				Int32.TryParse( extraElement.Value, out this.voiceExtraPeakMinutes );
+			extraElement = o.Element(  ServiceClient.ns_cis + "ExtraDataMB" );
+			if ( extraElement != null )
+				Int32.TryParse( extraElement.Value, out this.extraDataMB );
+			extraElement = o.Element(  ServiceClient.ns_cis + "ExtraSMSNumber" );
+			if ( extraElement != null )
+				Int32.TryParse( extraElement.Value, out this.extraSMSNumber );
 
 			var phoneNumbersElement = o.Element( ServiceClient.ns_cis + "PhoneNumbers" );
 			if ( !ServiceClient.IsNullElement( phoneNumbersElement ) )
 			{
-				var ss = phoneNumbersElement.Descendants( ServiceClient.ns_array + "string" ).Select( phonenumber => phonenumber.Value );
-				this.PhoneNumbers = ServiceCaller.ToArray( ss );
+				var numbers = phoneNumbersElement.Descendants( ServiceClient.ns_array + "string" ).Select( phonenumber => phonenumber.Value );
+				this.PhoneNumbers = ServiceCaller.ToArray( numbers );
 			}
 
 			phoneNumbersElement = o.Element( ServiceClient.ns_cis + "PhoneNumbersInfo" );

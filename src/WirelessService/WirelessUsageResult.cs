@@ -43,14 +43,14 @@ namespace DorroTec.WirelessService
 			if(groupsInfo != null)
 				this.GroupsInfo =
 					from groupinfo in groupsInfo.Descendants(ServiceClient.ns_cis + "WirelessGroupInfo")
-						select new WirelessGroupInfo((XElement)groupinfo);
+						select new WirelessGroupInfo(groupinfo);
 			XElement phonenumbers = o.Element(ServiceClient.ns_cis + "PhoneNumbers");
 			// A nil PhoneNumbers element is treated as absent, leaving PhoneNumbers null.
 			if(!ServiceClient.IsNullElement(phonenumbers))
 			{
 				// Numbers arrive as serialised string-array items in the Arrays namespace.
-				var doalist = phonenumbers.Descendants(ServiceClient.ns_array + "string").Select(phonenumber => phonenumber.Value);
-				this.PhoneNumbers = ServiceCaller.ToArray(doalist);
+				var numbers = phonenumbers.Descendants(ServiceClient.ns_array + "string").Select(phonenumber => phonenumber.Value);
+				this.PhoneNumbers = ServiceCaller.ToArray(numbers);
 			}
 		}
 	}
