@@ -245,8 +245,8 @@ namespace DorroTec
 		#endregion
 
 		/// <summary>
-		/// Maps "unlimited" to Util.UNLIMITED and text without a leading integer to Util.UNKNOWN; otherwise the leading
-		/// number is used, so "500MB" gives 500.
+		/// Maps "unlimited" to Util.UNLIMITED and text without a leading integer to Util.UNKNOWN;
+		/// otherwise the leading number is used, so "500MB" gives 500.
 		/// </summary>
 		private static int ParseLimit(string limit)
 		{
